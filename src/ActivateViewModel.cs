@@ -264,7 +264,7 @@ namespace LicenseManager
             uint entitlementID = 0, totalQuantity = 0;
             int tokenStatus = 0;
             ralvevexError = oRalvevex.GetTokenInfo(tokenName, ref entitlementID, ref totalQuantity, ref tokenStatus);
-            if (ralvevexError != 0 || tokenStatus != (int)IRalvevex.FEATSTATUS.FEAT_ACTIVENOTPROCESSED)
+            if (ralvevexError != 0 || tokenStatus != (int)IRalvevex.FEATSTATUS.FEATSTATUS_AUTH)
             {
                 var error = LicenseHelper.GetError(ralvevexError);
                 // "NSL entitlement not found" is tolerated silently. The else branch is skipped,

@@ -159,7 +159,7 @@ namespace LicenseManager
 
             if (ralvevexError == 0)
             {
-                if (tokenStatus != (int)IRalvevex.FEATSTATUS.FEAT_ACTIVENOTPROCESSED)
+                if (tokenStatus != (int)IRalvevex.FEATSTATUS.FEATSTATUS_AUTH)
                 {
                     _snackbarMessageQueue.Enqueue("Token status - " + ((IRalvevex.FEATSTATUS)tokenStatus).ToString());
                 }

@@ -62,7 +62,7 @@ namespace LicenseManager
         public static string GetError(int ralvevexError)
         {
             string error = "";
-
+            RalvevexZbi.GetErrorMessage(ralvevexError, ref error);
             return error;
         }
 
@@ -90,6 +90,20 @@ namespace LicenseManager
                 }
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// Returns license code from file system
+        /// </summary>
+        /// <param name="mode"></param>
+        /// <returns></returns>
+        public static string GetLicenseCode(string mode)
+        {
+            // This must stay the same file that SaveLicenseCode(string, string) writes for the mode.
+            string licenseFile = "\\Zebra Technologies\\Firmware Downloader and ZBI Key Manager\\Nalpeiron\\";
+            string fileName = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + licenseFile + (string.Equals(mode, MODE[1]) ? KIT_LIC_FILE : ZBI_LIC_FILE);
+            // A missing file gives an empty string, never null.
+            return File.Exists(fileName) ? File.ReadAllText(fileName) : string.Empty;
         }
 
         /// <summary>
@@ -165,7 +179,7 @@ namespace LicenseManager
         /// <param name="licenseStatus"></param>
         public static string GetLicenseStatusString(int licenseStatus)
         {
-            return string.Empty;
+            return RalvevexKit.ToStringEnums((IRalvevex.LicenseStatus)licenseStatus);
         }
 
         /// <summary>

@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
-using OemDisplayDll;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Diagnostics;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Reflection;
-using CntrlToPublicAPI;
 
 namespace LicenseManager
 {

@@ -1,6 +1,4 @@
-using CntrlToPublicAPI;
 using MaterialDesignThemes.Wpf;
-using OemDisplayDll;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

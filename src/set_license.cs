@@ -34,5 +34,15 @@ namespace LicenseManager
         License = 2,
         LicenseValidation = 3
     };
+    /// <summary>
+    /// Return values of the IRalvevex calls
+    /// </summary>
+    public enum OutputReturnValue
+    {
+        /// <summary>
+        /// Every IRalvevex call returns 0 on success
+        /// </summary>
+        SUCCESS = 0
+    };
     #endregion
 }
