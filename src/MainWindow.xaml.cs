@@ -78,9 +78,27 @@ namespace LicenseManager
         public MainWindow()
         {
             InitializeComponent();
-            dashBoardView = new DashBoard() { DataContext = new DashBoardViewModel(SnackbarStatus.MessageQueue, oRalvevex, mode) };
-            // The dashboard is the first page. navigationButton_Click reuses this same instance.
-            DisaplyFrame.Navigate(dashBoardView);
+            SetupLicensingMode();
+            // Each class imports the dllName of its mode: RalvevexZbi the one of MODE[0].
+            if (string.Equals(mode, LicenseHelper.MODE[0]))
+            {
+                oRalvevex = new RalvevexZbi();
+            }
+            else
+            {
+                oRalvevex = new RalvevexKit();
+            }
+            // Each check sets errorString when it fails, and the Error page shows it.
+            if (string.IsNullOrEmpty(errorString) && InitializeNalpLibrary() && !IsVM())
+            {
+                dashBoardView = new DashBoard() { DataContext = new DashBoardViewModel(SnackbarStatus.MessageQueue, oRalvevex, mode) };
+                // The dashboard is the first page. navigationButton_Click reuses this same instance.
+                DisaplyFrame.Navigate(dashBoardView);
+            }
+            else
+            {
+                DisaplyFrame.Navigate(new Error() { DataContext = new ErrorViewModel(errorString) });
+            }
         }
 
         private void GetDllVersion()
@@ -344,6 +362,11 @@ namespace LicenseManager
                 case "activateButton":
                     {
                         DisaplyFrame.Navigate(new Activate() { DataContext = new ActivateViewModel(SnackbarStatus.MessageQueue, oRalvevex, mode) });
+                        return;
+                    }
+                case "deactivateButton":
+                    {
+                        DisaplyFrame.Navigate(new Deactivate() { DataContext = new DeactivateViewModel(SnackbarStatus.MessageQueue, oRalvevex, mode) });
                         return;
                     }
                 case "infoButton":
