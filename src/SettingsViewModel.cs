@@ -7,8 +7,9 @@ using System.Windows.Input;
 namespace LicenseManager
 {
     /// <summary>
-    /// Backs the Settings page. It loads the proxy settings from the registry when constructed and
-    /// writes them back when ApplySettingsCommand runs.
+    /// Backs the Settings page. It loads the proxy settings from the registry when constructed.
+    /// ApplySettingsCommand writes them back, hands them to the library's settings and raises
+    /// SettingsEvent, unless an activation or deactivation holds the library.
     /// </summary>
     class SettingsViewModel : INotifyPropertyChanged
     {
@@ -32,7 +33,7 @@ namespace LicenseManager
         {
             this.oRalvevex = oRalvevex;
             // The queue is required because ApplySettings always enqueues a message. oRalvevex is
-            // not checked.
+            // not checked here, but ApplySettings reads its InUse.
             _snackbarMessageQueue = snackbarMessageQueue ?? throw new ArgumentNullException(nameof(snackbarMessageQueue));
             ApplySettingsCommand = new CommandImpl(ApplySettings);
             LoadSettings();
@@ -93,8 +94,20 @@ namespace LicenseManager
         /// <param name="obj"></param>
         private void ApplySettings(object obj)
         {
+            // Nothing changes while an activation or deactivation runs on the library.
+            if (oRalvevex.InUse)
+            {
+                _snackbarMessageQueue.Enqueue(ACT_DEACT_IN_PROGRESS);
+                return;
+            }
             // The port is stored as the entered text, not as a number.
             LicenseHelper.WriteProxySettings(ProxyServer, ProxyPort, ProxyCheckBox);
+            // The library's init reads the proxy from these settings when MainWindow restarts it.
+            Properties.Settings.Default.ProxyServer = ProxyServer;
+            Properties.Settings.Default.ProxyPort = ProxyPort;
+            Properties.Settings.Default.ProxyInUse = ProxyCheckBox;
+            Properties.Settings.Default.Save();
+            SettingsEvent?.Invoke(this, new LicenseManagerEventArgs() { EventID = LicenseHelper.REFRESH_RALVEVEX_EVENT });
             // The confirmation is queued only after the write returns. A registry exception skips
             // it.
             _snackbarMessageQueue.Enqueue(SETTINGS_APPLIED);
