@@ -270,8 +270,12 @@ namespace LicenseManager
         /// <param name="e"></param>
         private void GridTitle_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // The title grid serves as the drag area for the borderless window.
-            DragMove();
+            // The title grid serves as the drag area for the borderless window. DragMove throws
+            // unless the left button is down, so other buttons do not drag.
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                DragMove();
+            }
         }
 
         /// <summary>

@@ -36,7 +36,10 @@ namespace LicenseManager
 
         private void GridTitle_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                DragMove();
+            }
         }
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e)

@@ -588,6 +588,7 @@ namespace LicenseManager
             // The reply is copied before any cleanup. Each name and value block is released with
             // FreeHGlobal to match its AllocHGlobal.
             RPCReturn = Marshal.PtrToStringAnsi(returnstring);
+            RalvevexKit.NSLFree(returnstring);
             handleVarNames.Free();
             handleVarVals.Free();
 

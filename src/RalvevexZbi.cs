@@ -702,6 +702,7 @@ namespace LicenseManager
 			ApiValue = NSLRemoteCallV(functionName, out Buf, ptrVarNames, ptrVarVals) - (int)SecurityOffset;
 
 			RPCReturn = Marshal.PtrToStringAnsi(Buf);
+			NSLFree(Buf);
 
 			gch.Free();
 			gch2.Free();
