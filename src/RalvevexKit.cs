@@ -330,8 +330,7 @@ namespace LicenseManager
             int returncode = 0;
 
             uint TxnID = 0; // TxnID value for subsequent use for Event Logger log for CRM tracking
-            string clientData = "";
-            byte[] nsaClientData = System.Text.Encoding.UTF8.GetBytes(clientData != null ? clientData : "");            
+            byte[] nsaClientData = System.Text.Encoding.UTF8.GetBytes("");
             byte[] username = System.Text.Encoding.UTF8.GetBytes(Username != null ? Username : "");
 
             // String Build and Licensing info using existing calls to RALVEVEXFileCheck.dll
@@ -363,9 +362,8 @@ namespace LicenseManager
         public int ApplicationEnd(string Username)
         {
             uint txnID = 0;
-            string clientData = "";
             
-            byte[] nsaClientData = System.Text.Encoding.UTF8.GetBytes(clientData != null ? clientData : "");            
+            byte[] nsaClientData = System.Text.Encoding.UTF8.GetBytes("");
             byte[] username = System.Text.Encoding.UTF8.GetBytes(Username != null ? Username : "");
             
             // Sends any cached log entries 
@@ -428,7 +426,7 @@ namespace LicenseManager
         public int NSLGetHostName(ref string HostName)
         {
             IntPtr hostname = new IntPtr();
-            int retval = (int)RalvevexKit.NSLGetHostName(out hostname) - (int)SecurityOffset;
+            int retval = RalvevexKit.NSLGetHostName(out hostname) - (int)SecurityOffset;
             HostName = Marshal.PtrToStringAnsi(hostname);
             RalvevexKit.NSLFree(hostname);
             return retval;
@@ -437,7 +435,7 @@ namespace LicenseManager
         public int NSLGetVMInfo(ref uint isVM, ref string vmType)
         {
             IntPtr vm = new IntPtr();
-            int retval = (int)RalvevexKit.NSLGetVMInfo(ref isVM, out vm) - (int)SecurityOffset;
+            int retval = RalvevexKit.NSLGetVMInfo(ref isVM, out vm) - (int)SecurityOffset;
             vmType = Marshal.PtrToStringAnsi(vm);
             RalvevexKit.NSLFree(vm);
             return retval;
@@ -447,7 +445,7 @@ namespace LicenseManager
         {
             IntPtr cmptrIDbuf = new IntPtr();
 
-            int retval = (int)RalvevexKit.NSLGetComputerID(out cmptrIDbuf) - (int)SecurityOffset;
+            int retval = RalvevexKit.NSLGetComputerID(out cmptrIDbuf) - (int)SecurityOffset;
             ComputerID = Marshal.PtrToStringAnsi(cmptrIDbuf);
             NSLFree(cmptrIDbuf);
             return retval;
@@ -538,7 +536,7 @@ namespace LicenseManager
         {
             // Both timeouts are passed as 0, matching NSLConnTO and NSLTransTO in the init
             // parameters.
-            return (int)RalvevexKit.NSLTestConnection2(0, 0) - (int)SecurityOffset;
+            return RalvevexKit.NSLTestConnection2(0, 0) - (int)SecurityOffset;
         }
 
         /// <summary>
@@ -635,7 +633,7 @@ namespace LicenseManager
             IntPtr pWinVer = new IntPtr();
             // The version call's result is not adjusted by SecurityOffset, unlike the other string
             // getters.
-            int retval = (int)RalvevexKit.NSLGetVersion(out pWinVer);
+            int retval = RalvevexKit.NSLGetVersion(out pWinVer);
             Version = Marshal.PtrToStringAnsi(pWinVer);
             RalvevexKit.NSLFree(pWinVer);
             return retval;
@@ -687,7 +685,7 @@ namespace LicenseManager
             {
                 // CreateElement runs outside the try, so a key that is not a valid element name
                 // throws to the caller rather than being returned as text.
-                XmlElement paramElement = xmlDoc.CreateElement(paramPair.Key.ToString());
+                XmlElement paramElement = xmlDoc.CreateElement(paramPair.Key);
 
                 try
                 {

@@ -381,8 +381,7 @@ namespace LicenseManager
 		{
 			int NSLRetCode = 0;
 			uint TxnID = 0;
-			string sNSAClientData = "";
-			byte[] NSAClientData = (sNSAClientData == null) ? Encoding.UTF8.GetBytes("") : Encoding.UTF8.GetBytes(sNSAClientData);
+			byte[] NSAClientData = Encoding.UTF8.GetBytes("");
 
 			byte[] username = (Username == null) ? Encoding.UTF8.GetBytes("") : Encoding.UTF8.GetBytes(Username);
 			// The start event's transaction ID is kept in ApplicationTxnID because ApplicationEnd
@@ -420,8 +419,7 @@ namespace LicenseManager
 		public int ApplicationEnd(string Username)
 		{
 			uint TxnID = 0;
-			string sNSAClientData = "";
-			byte[] NSAClientData = (sNSAClientData == null) ? Encoding.UTF8.GetBytes("") : Encoding.UTF8.GetBytes(sNSAClientData);
+			byte[] NSAClientData = Encoding.UTF8.GetBytes("");
 			byte[] username = (Username == null) ? Encoding.UTF8.GetBytes("") : Encoding.UTF8.GetBytes(Username);
 			// The cache is sent before the stop event and its result is not checked. Only the stop
 			// result is returned, without the offset removed.
@@ -455,9 +453,9 @@ namespace LicenseManager
 			// These out values carry the numbers themselves rather than string pointers, so they
 			// are converted directly and never passed to NSLFree. The results map through
 			// GetLicenseType and GetActivationType.
-			license = (IntPtr)0;
+			license = IntPtr.Zero;
 			IntPtr activation;
-			activation = (IntPtr)0;
+			activation = IntPtr.Zero;
 
 
 			API_Value = NSLGetLicenseInfo(out license, out activation);
@@ -478,7 +476,7 @@ namespace LicenseManager
 		public int GetFilePath(string Extension, ref string Path)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			int ApiValue = NalpGetFilepath(Encoding.UTF8.GetBytes(Extension == null ? "" : Extension), out Buf) - (int)SecurityOffset;
 			// PtrToStringAnsi copies the text (null for a zero pointer), so the native buffer can
@@ -498,7 +496,7 @@ namespace LicenseManager
 		public int NSLGetHostName(ref string HostName)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			int ApiValue = NSLGetHostName(out Buf) - (int)SecurityOffset;
 
@@ -518,7 +516,7 @@ namespace LicenseManager
 		public int NSLGetVMInfo(ref uint isVM, ref string vmType)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			int ApiValue = NSLGetVMInfo(ref isVM, out Buf) - (int)SecurityOffset;
 			vmType = Marshal.PtrToStringAnsi(Buf);
@@ -535,7 +533,7 @@ namespace LicenseManager
 		public int NSLGetComputerID(out string ComputerID)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			int ApiValue = NSLGetComputerID(out Buf) - (int)SecurityOffset;
 			ComputerID = Marshal.PtrToStringAnsi(Buf);
@@ -566,7 +564,7 @@ namespace LicenseManager
 		public int GetLicenseCode(ref string LicenseCode)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			int ApiValue = NSLGetLicenseCode(out Buf) - (int)SecurityOffset;
 			LicenseCode = Marshal.PtrToStringAnsi(Buf);
@@ -628,7 +626,7 @@ namespace LicenseManager
 		public static int GetErrorMessage(int ErrorCode, ref string ErrorMessage)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			// The code is returned as the library gives it, with no offset removed.
 			int ApiValue = NalpGetErrorMsg(ErrorCode, out Buf);
@@ -660,7 +658,7 @@ namespace LicenseManager
 		{
 			int ApiValue = 0;
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			byte[] functionName = (FunctionName == null) ? Encoding.UTF8.GetBytes("") : Encoding.UTF8.GetBytes(FunctionName);
 
@@ -716,7 +714,7 @@ namespace LicenseManager
 			{
 				Marshal.FreeHGlobal(strVarVals[i]);
 			}
-			return (int)ApiValue;
+			return ApiValue;
 		}
 
 		/// <summary>
@@ -794,7 +792,7 @@ namespace LicenseManager
 		public int NSLGetLibVersion(ref string Version)
 		{
 			IntPtr Buf;
-			Buf = (IntPtr)0;
+			Buf = IntPtr.Zero;
 
 			// The version call's code is returned with no offset removed.
 			int ApiValue = NSLGetVersion(out Buf);
@@ -822,7 +820,7 @@ namespace LicenseManager
 
 			foreach (KeyValuePair<string, string> valuePair in ValuePair)
 			{
-				XmlElement element = doc.CreateElement(valuePair.Key.ToString());
+				XmlElement element = doc.CreateElement(valuePair.Key);
 				try
 				{
 					// A null value throws here, and the exception text is returned in place of the
