@@ -40,7 +40,7 @@ namespace LicenseManager
         /// Proxy settings live under this HKCU key. WriteProxySettings and ReadProxySettings must
         /// keep using the same three value names below.
         /// </summary>
-        public static readonly string stngsKey = @"Software\Zebra Technologies Corporation\ZDownloader\Settings";
+        public static readonly string settingsKey = @"Software\Zebra Technologies Corporation\ZDownloader\Settings";
 
         public static readonly string serverValueName = "Server";
 
@@ -203,7 +203,7 @@ namespace LicenseManager
 
         public static void WriteProxySettings(string serverValue, string portValue, bool inUse)
         {
-            using (var createdKey = Registry.CurrentUser.CreateSubKey(stngsKey))
+            using (var createdKey = Registry.CurrentUser.CreateSubKey(settingsKey))
             {
                 if (createdKey != null)
                 {
@@ -222,7 +222,7 @@ namespace LicenseManager
         {
             // This uses CreateSubKey, so reading the settings also creates the key if it is
             // absent.
-            using (var createdKey = Registry.CurrentUser.CreateSubKey(stngsKey))
+            using (var createdKey = Registry.CurrentUser.CreateSubKey(settingsKey))
             {
                 // If the key cannot be opened, the ref arguments keep the values the caller passed
                 // in.

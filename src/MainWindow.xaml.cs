@@ -283,7 +283,7 @@ namespace LicenseManager
         /// </summary>
         private bool InitializeNalpLibrary()
         {
-            bool provisioningMode = false;
+            bool badImage = false;
             errorString = "";
             string curLoc = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // The DLL must sit next to the executable. An empty dllName yields the folder path
@@ -301,11 +301,11 @@ namespace LicenseManager
                                    SecurityConstantX,
                                    SecurityConstantY,
                                    SecurityConstantZ,
-                                   ref provisioningMode);
+                                   ref badImage);
 
-            // provisioningMode is checked before the return code, so it fails the call even when
+            // badImage is checked before the return code, so it fails the call even when
             // init returned success.
-            if (provisioningMode)
+            if (badImage)
             {
                 SnackbarStatus.MessageQueue.Enqueue(BAD_IMAGE);
                 errorString = BAD_IMAGE;

@@ -443,11 +443,11 @@ namespace LicenseManager
 
         public int NSLGetComputerID(out string ComputerID)
         {
-            IntPtr cmptrIDbuf = new IntPtr();
+            IntPtr computerIDBuffer = new IntPtr();
 
-            int retval = RalvevexKit.NSLGetComputerID(out cmptrIDbuf) - (int)SecurityOffset;
-            ComputerID = Marshal.PtrToStringAnsi(cmptrIDbuf);
-            NSLFree(cmptrIDbuf);
+            int retval = RalvevexKit.NSLGetComputerID(out computerIDBuffer) - (int)SecurityOffset;
+            ComputerID = Marshal.PtrToStringAnsi(computerIDBuffer);
+            NSLFree(computerIDBuffer);
             return retval;
         }
 
@@ -630,12 +630,12 @@ namespace LicenseManager
 
         public int NSLGetLibVersion(ref string Version)
         {
-            IntPtr pWinVer = new IntPtr();
+            IntPtr versionBuffer = new IntPtr();
             // The version call's result is not adjusted by SecurityOffset, unlike the other string
             // getters.
-            int retval = RalvevexKit.NSLGetVersion(out pWinVer);
-            Version = Marshal.PtrToStringAnsi(pWinVer);
-            RalvevexKit.NSLFree(pWinVer);
+            int retval = RalvevexKit.NSLGetVersion(out versionBuffer);
+            Version = Marshal.PtrToStringAnsi(versionBuffer);
+            RalvevexKit.NSLFree(versionBuffer);
             return retval;
 
         }
@@ -677,8 +677,8 @@ namespace LicenseManager
             xmlDoc.AppendChild(root);
 
             // Create the first child element.
-            XmlElement personElement = xmlDoc.CreateElement(TagName);
-            root.AppendChild(personElement);
+            XmlElement tagElement = xmlDoc.CreateElement(TagName);
+            root.AppendChild(tagElement);
 
             // Loop through each name value and add to children of the variable tag
             foreach (var paramPair in ValuePair)
@@ -690,7 +690,7 @@ namespace LicenseManager
                 try
                 {
                     paramElement.InnerText = paramPair.Value.ToString();
-                    personElement.AppendChild(paramElement);
+                    tagElement.AppendChild(paramElement);
                 }
                 catch (Exception e)
                 {

@@ -689,11 +689,11 @@ namespace LicenseManager
 
 			// Pinning keeps the GC from moving the pointer arrays while the library reads them
 			// through raw addresses.
-			GCHandle gch = GCHandle.Alloc(strVarNames, GCHandleType.Pinned);
-			IntPtr ptrVarNames = gch.AddrOfPinnedObject();
+			GCHandle handleVarNames = GCHandle.Alloc(strVarNames, GCHandleType.Pinned);
+			IntPtr ptrVarNames = handleVarNames.AddrOfPinnedObject();
 
-			GCHandle gch2 = GCHandle.Alloc(strVarVals, GCHandleType.Pinned);
-			IntPtr ptrVarVals = gch2.AddrOfPinnedObject();
+			GCHandle handleVarVals = GCHandle.Alloc(strVarVals, GCHandleType.Pinned);
+			IntPtr ptrVarVals = handleVarVals.AddrOfPinnedObject();
 
 			// The pinned arrays and unmanaged strings must stay alive until this call returns, so
 			// they are released only afterwards.
@@ -702,8 +702,8 @@ namespace LicenseManager
 			RPCReturn = Marshal.PtrToStringAnsi(Buf);
 			NSLFree(Buf);
 
-			gch.Free();
-			gch2.Free();
+			handleVarNames.Free();
+			handleVarVals.Free();
 
 			// Only the filled slots are freed; the zero end markers were never allocated.
 			for (int i = 0; i < VarNames.Length; i++)
