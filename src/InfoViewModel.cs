@@ -77,7 +77,7 @@ namespace LicenseManager
         private void LoadInfoItems()
         {
             FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            ProductNameAndVersion = myFileVersionInfo.ProductName.ToString() + " Version: " + myFileVersionInfo.ProductVersion.ToString(); ;
+            ProductNameAndVersion = myFileVersionInfo.ProductName.ToString() + " Version: " + myFileVersionInfo.ProductVersion.ToString();
             ProductCopyRight = myFileVersionInfo.LegalCopyright.ToString();
         }
     }

@@ -85,7 +85,7 @@ namespace LicenseManager
 
                     if (value != null)
                     {
-                        return value.ToString();
+                        return value;
                     }
                 }
             }
@@ -237,8 +237,7 @@ namespace LicenseManager
                     // counts as not in use.
                     if (inUseValue is int)
                     {
-                        int val =(int) inUseValue;
-                        inUse = val == 1;
+                        inUse = (int)inUseValue == 1;
                     }
                     else
                     {
